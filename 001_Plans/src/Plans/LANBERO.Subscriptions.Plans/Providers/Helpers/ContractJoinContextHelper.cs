@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using DataContext.EF.Library.Models;
+using DataContext.Shared.Library.CRUD;
+using Microsoft.EntityFrameworkCore;
+using LANBERO.Subscriptions.Plans.Services;
+using LANBERO.Subscriptions.Plans.SQL.Entities;
+
+namespace LANBERO.Subscriptions.Plans.Providers.Helpers
+{
+    public class ContractJoinContextHelper
+    {
+        public static JoinContextBase<T> JoinContext<T>(ContractServiceBase<T> contractService)
+            where T : Contract
+        {
+            var childCount = (T output, JoinResult input) =>
+            {
+                if (input.Term != null)
+                {
+                    output.CurrentTerm = input.Term;
+                    output.CurrentTerm.Plan = input.Plan;
+                    output.TotalTerms = output.ContractTerms.Count();
+                    output.ContractTerms.Clear();
+                }
+
+                return output;
+            };
+
+
+            return new JoinContext<T, JoinResult, Guid, JoinResult>
+            {
+                OuterSelector = x => x.Id,
+                InnerSelector = x => x.Term.ContractId,
+                ResultSelector = (x, h) => childCount(x, h),
+                InnerList = (from c in contractService.GetDbSet<ContractTerm>()
+                            join plan in contractService.GetDbSet<SubscriptionPlan>() on c.PlanId equals plan.Id
+                            where c.EndDate == c.Contract.NextRenewDate
+                            select new { c = c, plan = plan }).Select(x => new JoinResult
+                            {
+                                Term = x.c,
+                                Plan = x.plan,
+                            }),
+                Joinselector = x => x,
+            };
+        }
+        private class JoinResult
+        {
+            public ContractTerm Term { get; set; }
+            public SubscriptionPlan Plan { get; set; }
+        }
+    }
+}
