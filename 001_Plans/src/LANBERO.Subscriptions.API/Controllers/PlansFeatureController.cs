@@ -2,11 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.JsonPatch;
 using Microsoft.AspNetCore.Mvc;
-using ServiceUtility.Extensions;
 using ServiceUtility.Models;
 using LANBERO.Domain.Service.Extensions;
 using LANBERO.Subscriptions.Plans.Providers.UserSession.Interfaces;
-using LANBERO.Subscriptions.Plans.Service.Extensions;
 using LANBERO.Subscriptions.Plans.SQL.Configurations;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using Data.SQL.Client.Operations;
@@ -81,6 +79,7 @@ namespace LANBERO.Subscriptions.Plans.Controllers
                     Description = "No information provided",
                 }));
             }
+            planFeature.PlanId = planId;
 
             var transaction = await planFeatureRepo.GetTransaction();
 

@@ -1,5 +1,4 @@
 using Data.SQL.Client.Operations;
-using Data.SQL.Client.Operations.Parameters;
 using DataContext.Shared.Library.CRUD;
 using DataContext.Shared.Library.Extensions;
 using Microsoft.AspNetCore.Authorization;

@@ -5,6 +5,7 @@ using System;
 using System.Threading.Tasks;
 using LANBERO.Subscriptions.Plans.Enums;
 using LANBERO.Subscriptions.Plans.Helpers;
+using LANBERO.Subscriptions.Plans.Providers.Helpers;
 using LANBERO.Subscriptions.Plans.Services.Interfaces;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using LANBERO.Subscriptions.Plans.ViewModels;
@@ -79,7 +80,7 @@ namespace LANBERO.Subscriptions.Plans.Services
                 throw new Exception("Order doesn't exist");
             }
             var order = result.Data;
-            PriceHelper.CalculateBillDue(order.PlanId, order.MonthlyCharge, order.BillingTypeId, currentContract);
+            ContractPriceCalculation.CalculateBillDue(order.PlanId, order.MonthlyCharge, order.BillingTypeId, currentContract);
             return order.MonthlyCharge;
         }
 
@@ -162,8 +163,8 @@ namespace LANBERO.Subscriptions.Plans.Services
             {
                 throw new Exception("Plan not available at this moment");
             }
-            var priceToCharge = PriceHelper.GetPrice(billingCycle, getPlan.Data.MonthlyPrice);
-            var account = PriceHelper.GetContractAccount(contract);
+            var priceToCharge = ContractPriceCalculation.GetPrice(billingCycle, getPlan.Data.MonthlyPrice);
+            var account = ContractPriceCalculation.GetContractAccount(contract);
             if (contract != null)
             {
                 if (contract.PlanId == planId && contract.BillingTypeId == billingCycle)

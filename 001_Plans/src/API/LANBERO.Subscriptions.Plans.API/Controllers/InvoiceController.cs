@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using DataContext.Shared.Library.Extensions;
 using LANBERO.Domain.Service.Extensions;
-using LANBERO.Subscriptions.Plans.Controllers.Shared;
 using LANBERO.Subscriptions.Plans.Providers.UserSession.Interfaces;
 using LANBERO.Subscriptions.Plans.Services;
 using LANBERO.Subscriptions.Plans.SQL.Entities;

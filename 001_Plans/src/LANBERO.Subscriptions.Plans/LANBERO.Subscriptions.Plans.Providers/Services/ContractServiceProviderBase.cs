@@ -1,5 +1,4 @@
 using DataContext.Shared.Library.Extensions;
-using DataContext.Shared.Library.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.JsonPatch;
 using Microsoft.AspNetCore.Mvc;

@@ -55,9 +55,25 @@ namespace LANBERO.Subscriptions.Plans.Providers.Helpers
 
         public static long CalculateBillDue(Contract contract) => ConvertToCents(CalculateBillDue(contract.PlanId, contract.SubscriptionFee, contract.BillingTypeId, contract).Price);
 
-        private static decimal GetPrice(BillingTypeId billlingCycle, decimal monthlyPrice) => billlingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) * 12.0M : monthlyPrice;
+        public static decimal GetPrice(BillingTypeId billlingCycle, decimal monthlyPrice) => billlingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) * 12.0M : monthlyPrice;
 
         private static decimal GetYearDiscountPrice(BillingTypeId billlingCycle, decimal monthlyPrice) => billlingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) : monthlyPrice;
+
+        /// <summary>
+        /// The credit left in the contract's current term: the term's price times the share of the term not yet used.
+        /// </summary>
+        public static ContractAccount GetContractAccount(Contract contract)
+        {
+            var term = contract?.CurrentTerm;
+            if (term == null) return new ContractAccount(0.00M);
+
+            var termTicks = (term.EndDate - term.StartDate).Ticks;
+            var ticksLeft = Math.Clamp((term.EndDate - DateTimeOffset.UtcNow).Ticks, 0, termTicks);
+            var balance = termTicks > 0 ? GetPrice(term.BillingTypeId, term.SubscriptionFee) * ticksLeft / termTicks : 0.00M;
+            return new ContractAccount(Math.Round(balance, 2));
+        }
+
+        public record ContractAccount(decimal Balance);
 
         public static long ConvertToCents(decimal charge) => long.Parse(charge.ToString("##.00", CultureInfo.InvariantCulture).Replace(".", string.Empty), CultureInfo.InvariantCulture);
 

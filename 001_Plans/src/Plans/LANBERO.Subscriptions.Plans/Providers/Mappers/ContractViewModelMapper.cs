@@ -1,5 +1,4 @@
 using System;
-using LANBERO.Domain.Service.Providers.Mappers.Interfaces;
 using LANBERO.Subscriptions.Plans.Providers.Mappers.Interfaces;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using LANBERO.Subscriptions.Plans.ViewModels;

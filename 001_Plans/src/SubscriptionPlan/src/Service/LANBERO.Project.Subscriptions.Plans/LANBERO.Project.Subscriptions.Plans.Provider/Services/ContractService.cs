@@ -3,8 +3,6 @@ using ServiceUtility.Models;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using System;
 using LANBERO.Subscriptions.Plans.Providers.Services.Interfaces;
-using LANBERO.Subscriptions.Plans.Providers.Requests;
-using LANBERO.Subscriptions.Plans.Providers.Responses;
 using LANBERO.Subscriptions.Plans.Providers.Mappers.Interfaces;
 using LANBERO.Subscriptions.Plans.Providers.Helpers;
 

@@ -1,0 +1,6 @@
+namespace LANBERO.Subscriptions.Plans.Providers.Converters.Interfaces
+{
+    public interface IPlanConverter
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using ServiceUtility.Models;
+using LANBERO.Subscriptions.Plans.SQL.Entities;
+
+namespace LANBERO.Subscriptions.Plans.Providers.Services.Interfaces
+{
+    public interface IBillingServiceProvider
+    {
+        Task<ServiceResult<Contract>> GetForUpdate();
+    }
+}

@@ -1,0 +1,7 @@
+namespace LANBERO.Subscriptions.Plans.ViewModels
+{
+    public class PriceChangeViewModel
+    {
+        public decimal Price { get; set; }
+    }
+}
