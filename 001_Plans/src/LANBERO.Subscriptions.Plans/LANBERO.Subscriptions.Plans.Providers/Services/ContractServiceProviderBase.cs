@@ -71,6 +71,7 @@ public abstract class ContractServiceProviderBase<T>
 
         var transaction = await contractService.GetTransaction();
 
+        if (contract.CurrentTerm != null) contract.ContractTerms.Add(contract.CurrentTerm);
         if(contract.CurrentTerm == null)
         {
             contract.ContractTerms.Add(new ContractTerm

@@ -21,7 +21,7 @@ public class Contract : ConcurrencyEntityBase
     public ContractStatus Status { get; set; }
     public ContractStatusId ContractStatusId { get; set; } 
 
-    public IList<ContractTerm> ContractTerms { get; set; }
+    public IList<ContractTerm> ContractTerms { get; set; } = new List<ContractTerm>();
     public IList<ContractBalance> contractBalances { get; set; }
 
     [NotMapped]
