@@ -22,7 +22,9 @@ public class PlansTests : IDisposable
         var created = await Send(admin, HttpMethod.Post, "/api/plans", Basic);
         Assert.Equal(200, created.Status);
         Assert.True((bool)created.Body["succeeded"]);
-        return (await Send(admin, HttpMethod.Get, "/api/plans")).Body["data"].Single();
+        var listed = (await Send(admin, HttpMethod.Get, "/api/plans")).Body["data"].Single();
+        Assert.Equal((Guid)created.Body["data"], (Guid)listed["id"]);
+        return listed;
     }
 
     private async Task<(int Status, JToken Body)> AddFeature(Guid planId, string featureType, object feature)
@@ -170,7 +172,8 @@ public class PlansTests : IDisposable
         Assert.Equal(10, (int)body["data"]["maximumLimit"]);
         Assert.Equal("Projects+", (string)body["data"]["featureTitle"]);
         Assert.Equal(1, (int)body["data"]["version"]);
-        Assert.Equal(10, (int)stale["data"]["maximumLimit"]);
+        Assert.False((bool)stale["succeeded"]);
+        Assert.Equal(10, (int)(await Send(admin, HttpMethod.Get, $"/api/plansfeature/{planId}")).Body["data"].Single()["maximumLimit"]);
     }
 
     [Fact]

@@ -35,10 +35,11 @@ public class SubscriptionTests : IDisposable
         return order.ContractId;
     }
 
-    private async Task<List<T>> Stored<T>() where T : class
+    private async Task<List<T>> Stored<T>(Func<IQueryable<T>, IQueryable<T>> include = null) where T : class
     {
         using var scope = app.Services.CreateScope();
-        return await scope.ServiceProvider.GetRequiredService<EntityDatabaseContext>().Set<T>().ToListAsync();
+        var set = scope.ServiceProvider.GetRequiredService<EntityDatabaseContext>().Set<T>();
+        return await (include?.Invoke(set) ?? set).ToListAsync();
     }
 
     [Fact]
@@ -51,6 +52,7 @@ public class SubscriptionTests : IDisposable
         Assert.Equal(200, status);
         Assert.True((bool)body["succeeded"]);
         var contract = (await Stored<Contract>()).Single();
+        Assert.Equal(contract.Id, (Guid)body["data"]);
         Assert.StartsWith("PLN", contract.ContractId);
         Assert.Equal(ContractStatusId.PaymentRequired, contract.ContractStatusId);
         Assert.True(DateTimeOffset.UtcNow - contract.StartDate.Value < TimeSpan.FromMinutes(1));
@@ -188,6 +190,7 @@ public class SubscriptionTests : IDisposable
         var balance = (await Stored<ContractBalance>()).Single();
         Assert.Equal(old.Id, balance.ContractId);
         Assert.Equal(order.AvailableCredit, balance.Amount);
+        Assert.Equal(balance.Id, (await Stored<Contract>(q => q.Include(c => c.contractBalances))).Single(c => c.Id == old.Id).contractBalances.Single().Id);
         Assert.Equal(pro, (await Current()).PlanId);
     }
 

@@ -120,7 +120,8 @@ namespace LANBERO.Subscriptions.Plans.Controllers
             var fuelResult = await planFeatureRepo.GetAsync(x => x.Id == id);
 
             // Patching the stored feature with the fields allowed for its feature type
-            await planFeatureRepo.PatchAsync(fuelResult.Data, GetPatchDocument(model));
+            var patchResult = await planFeatureRepo.PatchAsync(fuelResult.Data, GetPatchDocument(model));
+            if (!patchResult.Succeeded) { return Ok(patchResult); }
 
             fuelResult = await planFeatureRepo.GetAsync(x => x.Id == id);
             return Ok(fuelResult);

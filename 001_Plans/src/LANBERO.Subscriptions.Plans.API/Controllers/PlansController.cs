@@ -112,7 +112,7 @@ namespace LANBERO.Subscriptions.Plans.Controllers
 
             var plan = planViewModelMapper.Map(model);
 
-            result = (await planService.CreateAsync(plan)).CloneTo(result.Data);
+            result = await planService.CreateAsync(plan);
 
             return Ok(result);
         }

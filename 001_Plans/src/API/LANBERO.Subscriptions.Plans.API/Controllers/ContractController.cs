@@ -113,7 +113,8 @@ namespace LANBERO.Subscriptions.Plans.Controllers
             contractModel.StartDate = DateTimeOffset.UtcNow;
             contractModel.NextRenewDate = contractModel.BillingTypeId == BillingTypeId.Yearly ? contractModel.StartDate.Value.AddYears(1): contractModel.StartDate.Value.AddMonths(1);
             var response = await contractServiceProvider.AddContract(contractModel);
-            result = response.CloneTo(result.Data);
+            var created = await contractService.GetAsync(x => x.ContractId == response.Data.ContractId);
+            result = response.CloneTo(created.Data?.Id ?? Guid.Empty);
             return Ok(result);
         }
     }

@@ -58,7 +58,7 @@ namespace LANBERO.Subscriptions.Plans.Controllers
             {
                 Id = order.Id,
                 Version = order.Version,
-                CompletedDate = order.CompletedDate.Value,
+                CompletedDate = order.CompletedDate,
                 InvoiceAmount = order.AmountToPay,
                 OrderDate = order.OrderDate,
                 ContractId = order.ContractId,

@@ -10,7 +10,7 @@ namespace LANBERO.Subscriptions.Plans.ViewModels
         public string PlanTitle { get; set; }
         public decimal InvoiceAmount { get; set; }
         public DateTimeOffset OrderDate { get; set; }
-        public DateTimeOffset CompletedDate { get; set; }
+        public DateTimeOffset? CompletedDate { get; set; }
         public string Status { get; set; }
     }
 }
