@@ -3,7 +3,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 
 namespace LANBERO.Subscriptions.Plans.SQL.Configurations;
-public class AccessFeatureConfigConfigConfiguration : IEntityTypeConfiguration<AccessFeatureConfig>
+public class AccessFeatureConfigConfiguration : IEntityTypeConfiguration<AccessFeatureConfig>
 {
     public void Configure(EntityTypeBuilder<AccessFeatureConfig> builder)
     {
