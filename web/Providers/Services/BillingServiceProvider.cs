@@ -1,14 +1,17 @@
 using System.Threading.Tasks;
 using System;
 using System.Linq;
+using Data.SQL.Client.Operations;
+using DataContext.Shared.Library.CRUD;
 using Microsoft.EntityFrameworkCore;
+using LANBERO.Subscriptions.Plans.Enums;
 using LANBERO.Subscriptions.Plans.Services;
 using ServiceUtility.Models;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using LANBERO.Subscriptions.Plans.Providers.Services.Interfaces;
 using LANBERO.Subscriptions.Plans.Providers.Helpers;
 
-namespace  LANBERO.Subscriptions.Plans.Providers.Services;
+namespace LANBERO.Subscriptions.Plans.Providers.Services;
 public class BillingServiceProvider:IBillingServiceProvider
 {
     private readonly ContractService contractService;
@@ -21,54 +24,50 @@ public class BillingServiceProvider:IBillingServiceProvider
 
     public async Task<ServiceResult<Contract>> Get()
     {
-        System.Linq.Expressions.Expression<System.Func<Contract,bool>> filterExpression = x => true;
-        var p = Data.SQL.Client.Operations.FetchSingleOperation<Subscriptions.Plans.SQL.Entities.Contract>.BuildParameter(new DataContext.Shared.Library.CRUD.CRUDRepositoryParameter<Subscriptions.Plans.SQL.Entities.Contract>()
+        var parameter = FetchSingleOperation<Contract>.BuildParameter(new CRUDRepositoryParameter<Contract>()
         {
-            JoinContext = ContractJoinContextHelper.JoinContext<Subscriptions.Plans.SQL.Entities.Contract>(contractService),
-            Filter = filterExpression,
+            JoinContext = ContractJoinContextHelper.JoinContext(contractService),
+            Filter = x => true,
             OrderBy = x => x.OrderByDescending(y => y.CreatedAtUTC),
             Include = x=> x.Include(y =>y.Plan),
         });
-         return await contractService.GetAsync(p);
+         return await contractService.GetAsync(parameter);
         
     }
 
         public async Task<ServiceResult<Contract>> GetForCancelling()
         {
-            System.Linq.Expressions.Expression<System.Func<Contract, bool>> filterExpression = x => (int)x.ContractStatusId != 2 && (int)x.ContractStatusId != 4;
-            var p = Data.SQL.Client.Operations.FetchSingleOperation<Subscriptions.Plans.SQL.Entities.Contract>.BuildParameter(new DataContext.Shared.Library.CRUD.CRUDRepositoryParameter<Subscriptions.Plans.SQL.Entities.Contract>()
+            var parameter = FetchSingleOperation<Contract>.BuildParameter(new CRUDRepositoryParameter<Contract>()
             {
-                JoinContext = ContractJoinContextHelper.JoinContext<Subscriptions.Plans.SQL.Entities.Contract>(contractService),
-                Filter = filterExpression,
+                JoinContext = ContractJoinContextHelper.JoinContext(contractService),
+                Filter = x => x.ContractStatusId != ContractStatusId.Expired && x.ContractStatusId != ContractStatusId.PendingCancellation,
                 OrderBy = x => x.OrderByDescending(y => y.CreatedAtUTC)
             });
-            return await contractService.GetAsync(p);
+            return await contractService.GetAsync(parameter);
 
         }
 
         public async Task<ServiceResult<Contract>> GetForRestore()
         {
-            System.Linq.Expressions.Expression<System.Func<Contract, bool>> filterExpression = x => (int)x.ContractStatusId == 4;
-            var p = Data.SQL.Client.Operations.FetchSingleOperation<Subscriptions.Plans.SQL.Entities.Contract>.BuildParameter(new DataContext.Shared.Library.CRUD.CRUDRepositoryParameter<Subscriptions.Plans.SQL.Entities.Contract>()
+            var parameter = FetchSingleOperation<Contract>.BuildParameter(new CRUDRepositoryParameter<Contract>()
             {
-                JoinContext = ContractJoinContextHelper.JoinContext<Subscriptions.Plans.SQL.Entities.Contract>(contractService),
-                Filter = filterExpression,
+                JoinContext = ContractJoinContextHelper.JoinContext(contractService),
+                Filter = x => x.ContractStatusId == ContractStatusId.PendingCancellation,
                 OrderBy = x => x.OrderByDescending(y => y.CreatedAtUTC)
             });
-            return await contractService.GetAsync(p);
+            return await contractService.GetAsync(parameter);
 
         }
 
         public async Task<ServiceResult<Contract>> GetForUpdate()
         {
-            System.Linq.Expressions.Expression<System.Func<Contract, bool>> filterExpression = x => (int)x.ContractStatusId != 2 && (int)x.ContractStatusId != 4;
-            var p = Data.SQL.Client.Operations.FetchSingleOperation<Subscriptions.Plans.SQL.Entities.Contract>.BuildParameter(new DataContext.Shared.Library.CRUD.CRUDRepositoryParameter<Subscriptions.Plans.SQL.Entities.Contract>()
+            var parameter = FetchSingleOperation<Contract>.BuildParameter(new CRUDRepositoryParameter<Contract>()
             {
-                Filter = filterExpression,
+                Filter = x => x.ContractStatusId != ContractStatusId.Expired && x.ContractStatusId != ContractStatusId.PendingCancellation,
                 Include = x => x.Include(y => y.ContractTerms.Where(x => x.EndDate == x.Contract.NextRenewDate)).ThenInclude(y => y.Plan),
                 OrderBy = x => x.OrderByDescending(y => y.CreatedAtUTC)
             });
-            var contractRecord= await contractService.GetAsync(p);
+            var contractRecord= await contractService.GetAsync(parameter);
 
             if(contractRecord.Data != null)
             {
