@@ -27,12 +27,12 @@ namespace LANBERO.Subscriptions.Plans.Controllers
         public PlansController(PlanService planService, 
                                    IPlanViewModelMapper planViewModelMapper, 
                                    IPlanConverter planConverter, 
-                                   ISessionAuthorization sessionAuthurization)
+                                   ISessionAuthorization sessionAuthorization)
         {
             this.planService = planService ?? throw new ArgumentNullException(nameof(planService));
             this.planViewModelMapper = planViewModelMapper ?? throw new ArgumentNullException(nameof(planViewModelMapper));
             this.planConverter = planConverter ?? throw new ArgumentNullException(nameof(planConverter));
-            sessionAuthorization = sessionAuthurization ?? throw new ArgumentNullException(nameof(sessionAuthurization));
+            this.sessionAuthorization = sessionAuthorization ?? throw new ArgumentNullException(nameof(sessionAuthorization));
         }      
 
         [HttpGet("{id}")]

@@ -46,9 +46,9 @@ namespace LANBERO.Subscriptions.Plans.Controllers
                 OrderBy = x => x.OrderBy(y => y.Resource),
             },20);
 
-            var plan = await planFeatureRepo.GetManyAsync(parameter);
+            var features = await planFeatureRepo.GetManyAsync(parameter);
 
-            return Ok(plan);
+            return Ok(features);
         }
 
         [HttpPost]
@@ -117,14 +117,14 @@ namespace LANBERO.Subscriptions.Plans.Controllers
             if (model == null) { return BadRequest(); }
 
             // Get the current feature details with the given ID
-            var fuelResult = await planFeatureRepo.GetAsync(x => x.Id == id);
+            var featureResult = await planFeatureRepo.GetAsync(x => x.Id == id);
 
             // Patching the stored feature with the fields allowed for its feature type
-            var patchResult = await planFeatureRepo.PatchAsync(fuelResult.Data, GetPatchDocument(model));
+            var patchResult = await planFeatureRepo.PatchAsync(featureResult.Data, GetPatchDocument(model));
             if (!patchResult.Succeeded) { return Ok(patchResult); }
 
-            fuelResult = await planFeatureRepo.GetAsync(x => x.Id == id);
-            return Ok(fuelResult);
+            featureResult = await planFeatureRepo.GetAsync(x => x.Id == id);
+            return Ok(featureResult);
         }
 
         private static JsonPatchDocument<PlanFeature> GetPatchDocument(LimitsFeatureConfig config)

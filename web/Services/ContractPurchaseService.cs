@@ -281,10 +281,10 @@ namespace LANBERO.Subscriptions.Plans.Services
                 contract.StartDate = DateTimeOffset.UtcNow;
                 contract.SubscriptionFee = order.MonthlyCharge;
 
-            var newContractRepsonse = await this.contractRepo.CreateAsync(
+            var newContractResponse = await this.contractRepo.CreateAsync(
                 contract
                 );
-            if (!newContractRepsonse.Succeeded)
+            if (!newContractResponse.Succeeded)
             {
                 throw new Exception("Unable to complete order");
             }
@@ -338,7 +338,7 @@ namespace LANBERO.Subscriptions.Plans.Services
             return result;
         }
 
-        static void Execute(Func<Task> databaseWork)
+        static void Execute(Func<Task> notificationWork)
         {
             var task = Task.Run(async () =>
             {
@@ -346,7 +346,7 @@ namespace LANBERO.Subscriptions.Plans.Services
                 {
                     //Notification Service is its own component (e.g. a different code base)... there would be no connection (and that's ok)!
                     //exceptions in subscription purchase shouldn't fail because we couldn't notify the CU2A... because it belongs to another service!
-                    await databaseWork();
+                    await notificationWork();
                 }
                 catch { /*ignore, knowing too much is a bad thing... and you never can know enough :) */ }
             });

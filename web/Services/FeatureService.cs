@@ -44,17 +44,17 @@ namespace LANBERO.Subscriptions.Plans.Services
                 return false; // Handle feature not found
             }
 
-            var planFeatures = result.Data;
+            var planFeature = result.Data;
 
-            if (planFeatures is LimitsFeatureConfig && resourceLeaseContext is ResourceLimitLeaseContext)
+            if (planFeature is LimitsFeatureConfig limitsFeature && resourceLeaseContext is ResourceLimitLeaseContext limitLeaseContext)
             {
-                int? maxCount = ((LimitsFeatureConfig)planFeatures).MaximumLimit;
-                int currentCount = ((ResourceLimitLeaseContext)resourceLeaseContext).CurrentCount;
+                int? maxCount = limitsFeature.MaximumLimit;
+                int currentCount = limitLeaseContext.CurrentCount;
 
                 return maxCount > currentCount;
             }
 
-            if (planFeatures is AccessFeatureConfig)
+            if (planFeature is AccessFeatureConfig)
             {
                 return true;
             }

@@ -55,9 +55,9 @@ namespace LANBERO.Subscriptions.Plans.Providers.Helpers
 
         public static long CalculateBillDue(Contract contract) => ConvertToCents(CalculateBillDue(contract.PlanId, contract.SubscriptionFee, contract.BillingTypeId, contract).Price);
 
-        public static decimal GetPrice(BillingTypeId billlingCycle, decimal monthlyPrice) => billlingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) * 12.0M : monthlyPrice;
+        public static decimal GetPrice(BillingTypeId billingCycle, decimal monthlyPrice) => billingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) * 12.0M : monthlyPrice;
 
-        private static decimal GetYearDiscountPrice(BillingTypeId billlingCycle, decimal monthlyPrice) => billlingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) : monthlyPrice;
+        private static decimal GetYearDiscountPrice(BillingTypeId billingCycle, decimal monthlyPrice) => billingCycle == BillingTypeId.Yearly ? (monthlyPrice - monthlyPrice * 1.0M / 10.0M) : monthlyPrice;
 
         /// <summary>
         /// The credit left in the contract's current term: the term's price times the share of the term not yet used.
