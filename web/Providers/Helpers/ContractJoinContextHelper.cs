@@ -14,7 +14,7 @@ namespace LANBERO.Subscriptions.Plans.Providers.Helpers
         public static JoinContextBase<T> JoinContext<T>(ContractServiceBase<T> contractService)
             where T : Contract
         {
-            var childCount = (T output, JoinResult input) =>
+            var setCurrentTerm = (T output, JoinResult input) =>
             {
                 if (input.Term != null)
                 {
@@ -32,15 +32,15 @@ namespace LANBERO.Subscriptions.Plans.Providers.Helpers
             {
                 OuterSelector = x => x.Id,
                 InnerSelector = x => x.Term.ContractId,
-                ResultSelector = (x, h) => childCount(x, h),
-                InnerList = (from c in contractService.GetDbSet<ContractTerm>()
-                            join plan in contractService.GetDbSet<SubscriptionPlan>() on c.PlanId equals plan.Id
-                            where c.EndDate == c.Contract.NextRenewDate
-                            select new { c = c, plan = plan }).Select(x => new JoinResult
+                ResultSelector = setCurrentTerm,
+                InnerList = from term in contractService.GetDbSet<ContractTerm>()
+                            join plan in contractService.GetDbSet<SubscriptionPlan>() on term.PlanId equals plan.Id
+                            where term.EndDate == term.Contract.NextRenewDate
+                            select new JoinResult
                             {
-                                Term = x.c,
-                                Plan = x.plan,
-                            }),
+                                Term = term,
+                                Plan = plan,
+                            },
                 Joinselector = x => x,
             };
         }
