@@ -62,8 +62,7 @@ namespace LANBERO.Subscriptions.Plans.Services
         /// <returns></returns>
         public async Task<ContractOrder> GetOrder(string contractId)
         {
-            var result = (await this.orderRepo.GetAsync(x => x.ContractId == contractId)).Data;
-            return result;
+            return (await this.orderRepo.GetAsync(x => x.ContractId == contractId)).Data;
         }
 
         /// <summary>
@@ -182,7 +181,7 @@ namespace LANBERO.Subscriptions.Plans.Services
             {
                 BillingTypeId = billingCycle,
                 OrderDate = DateTimeOffset.UtcNow,
-                ContractId = Utilities.CodeGeneratorUtility.GetCode("PLN",14,true, 4),
+                ContractId = CodeGeneratorUtility.GetCode("PLN",14,true, 4),
                 MonthlyCharge = getPlan.Data.MonthlyPrice,
                 PlanId = planId,
                 StatusId = ContractStatusId.AwaitingPayment,

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Security.Cryptography.X509Certificates;
 using LANBERO.Subscriptions.Plans.Providers.Mappers.Interfaces;
 using LANBERO.Subscriptions.Plans.SQL.Entities;
 using LANBERO.Subscriptions.Plans.ViewModels;

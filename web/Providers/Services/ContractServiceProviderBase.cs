@@ -130,8 +130,6 @@ public abstract class ContractServiceProviderBase<T>
 
     public async Task<ServiceResult<bool>> CancelContractChanges(ContractViewModel model, T contract)
     {
-        ServiceResult<bool> serviceResult = new ServiceResult<bool>();
-
         JsonPatchDocument<T> patch = new JsonPatchDocument<T>();
 
         contract.ContractTerms.Add(contract.CurrentTerm);
@@ -150,8 +148,6 @@ public abstract class ContractServiceProviderBase<T>
 
     public async Task<ServiceResult<bool>> CancelContract(ContractViewModel model, T contract)
     {
-        ServiceResult<bool> serviceResult = new ServiceResult<bool>();
-
         JsonPatchDocument<T> patch = new JsonPatchDocument<T>();
 
         contract.ContractTerms.Add(contract.CurrentTerm);

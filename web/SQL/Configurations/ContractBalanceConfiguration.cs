@@ -17,6 +17,6 @@ public class ContractBalanceConfiguration : ConcurrencyEntityTypeConfiguration<C
     {
         builder.Property(p => p.ExpiresOn).HasColumnType("datetimeoffset(3)");
         builder.Property(p => p.Amount).HasPrecision(18, 2);
-        builder.HasOne<Contract>(p => p.Contract).WithMany(nameof(Contract.contractBalances)).HasForeignKey(f => (object)f.ContractId);
+        builder.HasOne<Contract>(p => p.Contract).WithMany(nameof(Contract.contractBalances)).HasForeignKey(f => f.ContractId);
     }
 }

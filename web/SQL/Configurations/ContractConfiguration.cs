@@ -24,8 +24,8 @@ namespace LANBERO.Subscriptions.Plans.SQL.Configurations
             builder.Property(p => p.ContractStatusId).IsRequired();
             builder.Property(p => p.ContractId).HasMaxLength(200).IsRequired();
             builder.HasIndex(i => i.ContractId);
-            builder.HasIndex(i => (object)i.ContractStatusId);
-            builder.HasOne<SubscriptionPlan>(e => e.Plan).WithMany().HasForeignKey(f => (object)f.PlanId);
+            builder.HasIndex(i => i.ContractStatusId);
+            builder.HasOne<SubscriptionPlan>(e => e.Plan).WithMany().HasForeignKey(f => f.PlanId);
             builder.HasMany<ContractTerm>(nameof(Contract.ContractTerms)).WithOne(nameof(ContractTerm.Contract)).HasForeignKey(nameof(ContractTerm.ContractId));
         }
     }

@@ -1,4 +1,3 @@
-using Data.SQL.Entity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Diagnostics;
@@ -28,10 +27,6 @@ namespace LANBERO.Subscriptions.Plans.SQL.Interceptors
 
         public ValueTask<int> SavedChangesAsync(SaveChangesCompletedEventData eventData, int result, CancellationToken cancellationToken = default)
         {
-            foreach (var entry in eventData.Context.ChangeTracker.Entries())
-            {
-               var entity= entry.Entity as ConcurrencyEntityBase;
-            }
             return ValueTask.FromResult(result);
         }
 
